@@ -63,8 +63,8 @@ namespace BepInEx.Configuration
     }
 
     /// <summary>
-    /// Lines are "[Section]", "Key = value" and "#" comments. Every setting read from the file or
-    /// bound is written back, so a bound setting missing from the file appears with its default.
+    /// Lines are "[Section]", "Key = value" and "#" comments. A bound setting missing from the file
+    /// is added with its default and the file is written again, keeping every setting it held.
     /// </summary>
     public class ConfigFile
     {
@@ -89,8 +89,12 @@ namespace BepInEx.Configuration
         {
             var id = (configDefinition.Section, configDefinition.Key);
             ConfigEntry<T> entry = new ConfigEntry<T> { Value = defaultValue };
-            if (values.TryGetValue(id, out string text)) entry.Value = (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
-            else values[id] = defaultValue is bool b ? (b ? "true" : "false") : Convert.ToString(defaultValue, CultureInfo.InvariantCulture);
+            if (values.TryGetValue(id, out string text))
+            {
+                entry.Value = (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
+                return entry;
+            }
+            values[id] = defaultValue is bool b ? (b ? "true" : "false") : Convert.ToString(defaultValue, CultureInfo.InvariantCulture);
             Save();
             return entry;
         }

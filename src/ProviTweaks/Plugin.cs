@@ -222,7 +222,7 @@ namespace ProviTweaks
             }
             if (alreadyHasComponent) return;
 
-            AlterBuffDuration ch = bodyObject.AddComponent<AlterBuffDuration>() as AlterBuffDuration;
+            AlterBuffDuration ch = bodyObject.AddComponent<AlterBuffDuration>();
             ch.customName = "FreezeResistance";
             // A multiplier of 0.5 halves how long freeze, Midas touch and stun last on this body.
             ch.durationScalar = 0.5f;

@@ -83,17 +83,10 @@ namespace ProviTweaks
 
         void FreezeResist()
         {
-            GameObject providenceBody = GetProviPhase1();
-            AddFreezeResist(providenceBody);
-
-            providenceBody = GetProviPhase3();
-            AddFreezeResist(providenceBody);
-
-            providenceBody = GetProviPhase4();
-            AddFreezeResist(providenceBody);
-
-            providenceBody = GetProviShadowClone();
-            AddFreezeResist(providenceBody);
+            AddFreezeResist(GetProviPhase1());
+            AddFreezeResist(GetProviPhase3());
+            AddFreezeResist(GetProviPhase4());
+            AddFreezeResist(GetProviShadowClone());
         }
 
         void MalachiteHoming()
@@ -171,32 +164,19 @@ namespace ProviTweaks
 
         void NerfWurmHP()
         {
-            GameObject providentiaGildedOrb = GetGildedWurmOrb();
-            NerfGildedHP(providentiaGildedOrb);
-
-            GameObject providentiaGildedLaser = GetGildedWurmLaser();
-            NerfGildedHP(providentiaGildedLaser);
+            NerfGildedHP(GetGildedWurmOrb());
+            NerfGildedHP(GetGildedWurmLaser());
         }
 
         void RemovePhaseSkips()
         {
-            GameObject providentiaPhase1Body = GetProviPhase1();
-            RemoveFifteenSecondSkip(providentiaPhase1Body);
-
-            GameObject providentiaGildedOrb = GetGildedWurmOrb();
-            RemoveFifteenSecondSkip(providentiaGildedOrb);
-
-
-            GameObject providentiaGildedLaser = GetGildedWurmLaser();
-            RemoveFifteenSecondSkip(providentiaGildedLaser);
-
-            GameObject providentiaPhase3Body = GetProviPhase3();
-            RemoveFifteenSecondSkip(providentiaPhase3Body);
-
+            RemoveFifteenSecondSkip(GetProviPhase1());
+            RemoveFifteenSecondSkip(GetGildedWurmOrb());
+            RemoveFifteenSecondSkip(GetGildedWurmLaser());
+            RemoveFifteenSecondSkip(GetProviPhase3());
             // Every body named here gets its own delay component, so calling this again adds a
             // second one to each.
-            GameObject providentiaPhase4Body = GetProviPhase4();
-            RemoveFifteenSecondSkip(providentiaPhase4Body);
+            RemoveFifteenSecondSkip(GetProviPhase4());
         }
 
         /// <summary>

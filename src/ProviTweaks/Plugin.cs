@@ -91,9 +91,9 @@ namespace ProviTweaks
 
         void MalachiteHoming()
         {
-            ProvidenceMalachiteEnergyProjectileController x = Addressables.LoadAssetAsync<GameObject>("f659b06778fd6174397fbaf44baf2484").WaitForCompletion().GetComponent<ProvidenceMalachiteEnergyProjectileController>();
+            ProvidenceMalachiteEnergyProjectileController energyBall = Addressables.LoadAssetAsync<GameObject>("f659b06778fd6174397fbaf44baf2484").WaitForCompletion().GetComponent<ProvidenceMalachiteEnergyProjectileController>();
             // Doubles the turn rate of 20 to 40 once the ball activates.
-            x.turnSpeedAfterActivation = 20f * 2f;
+            energyBall.turnSpeedAfterActivation = 20f * 2f;
         }
 
         void BuffDamage()
@@ -147,9 +147,9 @@ namespace ProviTweaks
             SneedUtils.SetAddressableEntityStateField("cdb3ef2d24b3f35419f825a646c0e8bb", "malachiteOrbDamageCoefficient", "2");
             SneedUtils.SetAddressableEntityStateField("cdb3ef2d24b3f35419f825a646c0e8bb", "lasorPillarDamageCoefficient", "5");
 
-            ProvidenceFinalPhaseDamageAura y = phase4.GetComponent<ProvidenceFinalPhaseDamageAura>();
+            ProvidenceFinalPhaseDamageAura damageAura = phase4.GetComponent<ProvidenceFinalPhaseDamageAura>();
             // An interval of 0.1 expressed as a frequency gives 10 hits per second.
-            y.hitFrequency = 1f / 0.1f;
+            damageAura.hitFrequency = 1f / 0.1f;
         }
 
         void NerfPhase4HP()
@@ -186,14 +186,14 @@ namespace ProviTweaks
         /// </summary>
         internal static void AddFreezeResist(GameObject bodyObject)
         {
-            AlterBuffDuration[] c = bodyObject.GetComponents<AlterBuffDuration>();
+            AlterBuffDuration[] buffDurations = bodyObject.GetComponents<AlterBuffDuration>();
             bool alreadyHasComponent = false;
-            if (c != null)
+            if (buffDurations != null)
             {
-                for (int i = 0; i < c.Length; i++)
+                for (int i = 0; i < buffDurations.Length; i++)
                 {
-                    AlterBuffDuration t = c[i];
-                    if (t && t.customName == "FreezeResistance")
+                    AlterBuffDuration buffDuration = buffDurations[i];
+                    if (buffDuration && buffDuration.customName == "FreezeResistance")
                     {
                         alreadyHasComponent = true;
                         break;
@@ -202,36 +202,36 @@ namespace ProviTweaks
             }
             if (alreadyHasComponent) return;
 
-            AlterBuffDuration ch = bodyObject.AddComponent<AlterBuffDuration>();
-            ch.customName = "FreezeResistance";
+            AlterBuffDuration freezeResistance = bodyObject.AddComponent<AlterBuffDuration>();
+            freezeResistance.customName = "FreezeResistance";
             // A multiplier of 0.5 halves how long freeze, Midas touch and stun last on this body.
-            ch.durationScalar = 0.5f;
-            ch.affectsFreeze = true;
-            ch.affectsMidasTouch = true;
-            ch.affectsStunStates = true;
+            freezeResistance.durationScalar = 0.5f;
+            freezeResistance.affectsFreeze = true;
+            freezeResistance.affectsMidasTouch = true;
+            freezeResistance.affectsStunStates = true;
         }
 
         internal static void BuffMalachite(GameObject bodyObject)
         {
-            ProvidenceController x = bodyObject.GetComponent<ProvidenceController>();
-            if (x)
+            ProvidenceController providenceController = bodyObject.GetComponent<ProvidenceController>();
+            if (providenceController)
             {
-                x.malachiteEnergyDamageCoefficient = 2f;
+                providenceController.malachiteEnergyDamageCoefficient = 2f;
             }
-            ProvidenceShadowCloneController y = bodyObject.GetComponent<ProvidenceShadowCloneController>();
-            if (y)
+            ProvidenceShadowCloneController shadowCloneController = bodyObject.GetComponent<ProvidenceShadowCloneController>();
+            if (shadowCloneController)
             {
-                y.malachiteEnergyDamageCoefficient = 2f;
+                shadowCloneController.malachiteEnergyDamageCoefficient = 2f;
             }
         }
 
         internal static void NerfGildedHP(GameObject bodyObject)
         {
-            CharacterBody c = bodyObject.GetComponent<CharacterBody>();
+            CharacterBody body = bodyObject.GetComponent<CharacterBody>();
             // Caps both base health and per-level health, so at level 10 the body has at most 400
             // + 9 * 120 = 1480 health.
-            if (c.baseMaxHealth > 400f) c.baseMaxHealth = 400f;
-            if (c.levelMaxHealth > 120f) c.levelMaxHealth = 120f;
+            if (body.baseMaxHealth > 400f) body.baseMaxHealth = 400f;
+            if (body.levelMaxHealth > 120f) body.levelMaxHealth = 120f;
         }
 
         /// <summary>

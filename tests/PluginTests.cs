@@ -13,7 +13,7 @@ using Xunit;
 namespace ProviTweaks.Tests
 {
     // Each test starts the plugin as the loader does, on a fresh catalog and a config folder of its own.
-    public class JobTests
+    public class PluginTests
     {
         const string Phase1 = "49a36f2f5301b6d4c81788b564647653";
         const string Phase3 = "7760f3431e7b28e4cb9db0fc8d596c34";
@@ -25,7 +25,7 @@ namespace ProviTweaks.Tests
 
         private readonly string configFile;
 
-        public JobTests()
+        public PluginTests()
         {
             Paths.ConfigPath = Path.Combine(Path.GetTempPath(), "ProviTweaks.Tests", Guid.NewGuid().ToString());
             configFile = Path.Combine(Paths.ConfigPath, "com.Torrovio.ProviTweaks.cfg");
